@@ -1,0 +1,41 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// The rotating flag keeps OnEnable from starting a second coroutine while Start's one is running;
+/// OnDisable clears it so the loop ends.
+/// </summary>
+public class Coin : MonoBehaviour {
+	private bool rotating;
+
+	void Start () {
+		StartCoroutine(Rotate());
+	}
+
+	void OnEnable () {
+		if (!rotating) {
+			StartCoroutine(Rotate());
+		}
+	}
+
+	void Awake () {
+		if (rotating) {
+			StartCoroutine(Rotate());
+		}
+	}
+
+	void OnDisable () {
+		rotating = false;
+	}
+
+	public IEnumerator Rotate() {
+		rotating = true;
+		Rigidbody rb = GetComponent<Rigidbody>();
+		// One step every 0.05 s, about 20 updates per second, independent of frame rate.
+		while (rotating) {
+			iTween.RotateUpdate(gameObject, iTween.Hash("rotation", Vector3.back));
+			yield return new WaitForSeconds(0.05f);
+		}
+		yield return null;
+	}
+}
