@@ -95,6 +95,10 @@ public class Block : MonoBehaviour
 
     private void Update()
     {
+        // See-through while the camera's view of the player is blocked by this block.
+        alpha = isTransparent ? 1f : 0f;
+        mr.material.SetFloat("_Alpha", alpha);
+
         // A landed block becomes pushable only once the player is not standing on top of it, so a
         // block that lands under the player cannot be pushed right away.
         if (!inAir && !playerCanPushIt)
@@ -262,6 +266,7 @@ public class Block : MonoBehaviour
                 // A rubic block also fills empty tiles around grounds near the player, besides its
                 // own tile.
                 Rubic_Spawn_Blocks(gridPos);
+                GameManager.instance.increaseMultiplier();
             }
             else
             {

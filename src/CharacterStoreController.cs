@@ -79,6 +79,7 @@ public class CharacterStoreController : MonoBehaviour {
 	}
 
 	public void onBtn_Back() {
+		UI.instance.btn_FromCharacterSelectToMenu();
 	}
 
 }

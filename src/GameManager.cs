@@ -125,6 +125,7 @@ public class GameManager : MonoBehaviour {
             //Device the character to be selected
             int nCurrPlayer = PlayerDataManager.instance.GetPlayerSkinIndex();
             GameObject preview = UI.instance.CharPreviews[nCurrPlayer];
+            preview.SetActive(true);
 
             UI.instance.UniversalCurrencyPanel.SetActive(false);
             UI.instance.menuContainerPanel.SetActive(false);

@@ -129,7 +129,7 @@ public class Ground : MonoBehaviour
 		    for(int b = 1; b < hits.Length; b++)
 		    {
 				Block childBlock = hits[b].collider.gameObject.GetComponent<Block>();
-				Effects.instance.transform(parentBlock.gameObject,true);
+				Effects.instance.transform(childBlock.gameObject,true);
 		    }
 			SoundManager.instance.playRubicEffect();
 		    // After a merge only the parent block counts, so the stack check stops until another

@@ -24,6 +24,7 @@ public class LookAt : MonoBehaviour
     {
         adjustCamera = false;
         startAngles = transform.localEulerAngles;
+        StartCoroutine(opaqueObstructedBlocks());
     }
 
     public void ResetCamera()

@@ -39,6 +39,12 @@ public class SoundManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
     }
 
+    void Start()
+    {
+        StartCoroutine(MonitorMusic());
+        StartCoroutine(MonitorEffects());
+    }
+
 	/// <summary>
 	/// Runs forever, checking every frame; music on or off is read once at start, so later changes
 	/// need playMusic set directly.
