@@ -56,7 +56,8 @@ public class GameScene
         groundPrefab.AddComponent<Ground>();
 
         GameObject cubePrefab = Prefab("Cube", "Block", 10);
-        cubePrefab.AddComponent<BoxCollider>();
+        // A little narrower than a tile, so that blocks side by side do not touch.
+        cubePrefab.AddComponent<BoxCollider>().size = new Vector3(0.95f, 1, 0.95f);
         cubePrefab.AddComponent<Rigidbody>();
         cubePrefab.AddComponent<MeshRenderer>();
         var digits = new TextMeshPro[2];
@@ -98,12 +99,13 @@ public class GameScene
         // Camera rig
         GameObject rig = Obj("CameraRig", null);
         rig.AddComponent<CameraRotation>();
-        rig.transform.position = new Vector3(-2, 4, -2);
+        rig.transform.position = new Vector3(-2, 3, 1);
         GameObject cam = Obj("MainCamera", rig);
         Camera camera = cam.AddComponent<Camera>();
         LookAt look = cam.AddComponent<LookAt>();
-        look._offset = new Vector3(-3, 3, -3);
-        look.boundX = look.boundZ = 1;
+        look._offset = new Vector3(-3, 3, 0);
+        look.freezePos = new Vector3(0, 1, 0);
+        look.boundX = look.boundZ = 0.5f;
         look.speed = 0.1f;
 
         // UI
