@@ -96,6 +96,14 @@ public abstract class GameTest : IDisposable
     /// <summary>A block dropped onto the tile at (x, z) as Grid.DropObjectFromAbove drops one, landed.</summary>
     protected static Block DropBlock(int x, int z, BlockType type = BlockType.Normal)
     {
+        Block block = PlaceBlock(x, z, type);
+        Assert.True(RunUntil(() => !block.inAir, 3));
+        return block;
+    }
+
+    /// <summary>The same, still falling.</summary>
+    protected static Block PlaceBlock(int x, int z, BlockType type = BlockType.Normal)
+    {
         GameObject cube = ObjectPooler.SharedInstance.getCube();
         Block block = cube.GetComponent<Block>();
         block.SetType(type);
@@ -105,7 +113,6 @@ public abstract class GameTest : IDisposable
         cube.transform.position = new Vector3(x, 3, z);
         block.changeDigit(0);
         cube.GetComponent<Rigidbody>().isKinematic = false;
-        Assert.True(RunUntil(() => !block.inAir, 3));
         return block;
     }
 
