@@ -75,17 +75,40 @@ public abstract class GameTest : IDisposable
         Host.Frame();
     }
 
-    /// <summary>Play, Go, and wait for the ball to land and play to start.</summary>
-    protected static void StartRun()
+    /// <summary>Play and Go: the ball starts falling onto the board.</summary>
+    protected static void PlayAndGo()
     {
         Ui.btn_Play();
         Frame();
         Ui.btn_Go();
+    }
+
+    /// <summary>Play, Go, and wait for the ball to land and play to start.</summary>
+    protected static void StartRun()
+    {
+        PlayAndGo();
         Assert.True(RunUntil(() => Game.GetState() == State.Play));
     }
 
     /// <summary>Lets the ball run off the board.</summary>
     protected static void LoseRun() => Assert.True(RunUntil(() => Game.GetState() == State.GameOver));
+
+    /// <summary>A run that ends with that score.</summary>
+    protected static void LoseRunWithScore(int score)
+    {
+        StartRun();
+        Game.IncreaseScore(score);
+        LoseRun();
+    }
+
+    /// <summary>A run lost, then back to the menu with the board risen again.</summary>
+    protected static void LoseRunAndGoHome()
+    {
+        StartRun();
+        LoseRun();
+        Ui.btn_Home();
+        Run(1.5f);
+    }
 
     protected static void GiveDiamonds(int n)
     {

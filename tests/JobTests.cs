@@ -85,9 +85,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job07_APushedBlockOffTheBoardBecomesATileAndScores()
     {
-        Ui.btn_Play();
-        Frame();
-        Ui.btn_Go();
+        PlayAndGo();
         Block block = DropBlock(2, 1);
         Assert.True(RunUntil(() => Game.getScore() == 1));
 
@@ -100,6 +98,7 @@ public class JobTests : GameTest
     public void Job11_TheBallFallingOffEndsTheRun()
     {
         StartRun();
+        Data.IncreaseCurrencyByOne();
         LoseRun();
 
         Assert.True(Ui.GameOverPanel.activeSelf);
@@ -108,6 +107,9 @@ public class JobTests : GameTest
         Assert.True(Ui.GameOverPanel.GetComponent<GameOverUI>().scene2.activeSelf);
         Assert.Equal(BackButtonStates.GameOVER2, BackButton.instance.state);
         Assert.Equal(Ball.startPos, Ball.transform.position);
+        Assert.Equal(2f, Ball.movementSpeed);
+        Assert.Equal(0f, Game._Prob_RubicType);
+        Assert.Equal(1, Data.GetDiamondCurrencyFromDisc());
     }
 
     [Fact]
@@ -124,10 +126,7 @@ public class JobTests : GameTest
         Assert.Equal(9, ActiveTiles);
         Assert.Equal(9, Grid.SharedInstance.nFadedInGrounds);
     }
-}
 
-public class JobTests2 : GameTest
-{
     [Fact]
     public void Job03_BoostersArePaidQueuedAndRefunded()
     {
@@ -182,9 +181,7 @@ public class JobTests2 : GameTest
     [Fact]
     public void Job08_TheBallMeetingBlocksInARowMakesTheFirstRubic()
     {
-        Ui.btn_Play();
-        Frame();
-        Ui.btn_Go();
+        PlayAndGo();
         Grid.SharedInstance.spawnGroundBlock(new Vector3(3, 0, 1));
         Block first = DropBlock(2, 1), second = DropBlock(3, 1);
         Assert.True(RunUntil(() => Game.GetState() == State.Play));
@@ -238,9 +235,7 @@ public class JobTests2 : GameTest
     [Fact]
     public void Job12_AWatchedContinueAdResumesTheRound()
     {
-        StartRun();
-        Game.IncreaseScore(5);
-        LoseRun();
+        LoseRunWithScore(5);
         Assert.True(Ui.GameOverPanel.GetComponent<GameOverUI>().scene1.activeSelf);
         Vector3 last = Ball._state._ground.transform.position;
 
@@ -307,10 +302,7 @@ public class JobTests2 : GameTest
 
         for (int i = 0; i < 3; i++)
         {
-            StartRun();
-            LoseRun();
-            Ui.btn_Home();
-            Run(1.5f);
+            LoseRunAndGoHome();
         }
         Ui.btn_Play();
         Assert.False(Ui.UniversalSideBannerPanel.activeSelf);
@@ -375,9 +367,7 @@ public class JobTests2 : GameTest
     [Fact]
     public void Job21_ABlockBetweenCameraAndBallTurnsSeeThrough()
     {
-        Ui.btn_Play();
-        Frame();
-        Ui.btn_Go();
+        PlayAndGo();
         Block block = DropBlock(0, 1);
         Assert.True(RunUntil(() => Game.GetState() == State.Play));
         Assert.True(RunUntil(() => block.isTransparent, 0.5f));

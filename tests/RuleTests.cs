@@ -58,9 +58,7 @@ public class GameOverRules : GameTest
     [Fact]
     public void AScoreAtTheCapOffersAContinueForTenSeconds()
     {
-        StartRun();
-        Game.IncreaseScore(3);
-        LoseRun();
+        LoseRunWithScore(3);
         GameOverUI screen = Ui.GameOverPanel.GetComponent<GameOverUI>();
         Assert.True(screen.scene1.activeSelf);
         Assert.False(Ui.btnNoThanks.activeSelf);
@@ -79,9 +77,7 @@ public class GameOverRules : GameTest
     public void ALowerScoreLeavesTheBestScore()
     {
         Data.CompareBestScore(5);
-        StartRun();
-        Game.IncreaseScore(2);
-        LoseRun();
+        LoseRunWithScore(2);
         Assert.Equal("2", Game.GO_score.text);
         Assert.Equal("Best: 5", Game.bestScore.text);
         Assert.Equal(5, Data.LoadNewBestScore());
@@ -90,9 +86,7 @@ public class GameOverRules : GameTest
     [Fact]
     public void AContinueAdClosedEarlyDeclinesTheOffer()
     {
-        StartRun();
-        Game.IncreaseScore(4);
-        LoseRun();
+        LoseRunWithScore(4);
         Heyzap.HZIncentivizedAd.WatchedToEnd = false;
         Ui.btn_WatchRewardAd(4);
         Run(3);
@@ -105,9 +99,7 @@ public class GameOverRules : GameTest
     [Fact]
     public void TheBackKeyDeclinesTheContinueThenGoesHome()
     {
-        StartRun();
-        Game.IncreaseScore(3);
-        LoseRun();
+        LoseRunWithScore(3);
         Back();
         Assert.Equal(State.GameOver, Game.GetState());
         Assert.True(Ui.GameOverPanel.GetComponent<GameOverUI>().scene2.activeSelf);
@@ -177,10 +169,7 @@ public class AdRules : GameTest
     {
         for (int i = 0; i < 3; i++)
         {
-            StartRun();
-            LoseRun();
-            Ui.btn_Home();
-            Run(1.5f);
+            LoseRunAndGoHome();
         }
         Assert.DoesNotContain("interstitial shown", log.ToString());
         Assert.DoesNotContain("video shown", log.ToString());
@@ -204,9 +193,7 @@ public class BoardRules : GameTest
     [Fact]
     public void AnExplosionSetsOffTheNeighbouringBlocks()
     {
-        Ui.btn_Play();
-        Frame();
-        Ui.btn_Go();
+        PlayAndGo();
         Block first = DropBlock(0, 2);
         Assert.True(RunUntil(() => Game.GetState() == State.Play));
         Steer(() => false, 2);
@@ -220,9 +207,7 @@ public class BoardRules : GameTest
     [Fact]
     public void ARubicBlockOffTheBoardFillsAroundAndRaisesTheMultiplier()
     {
-        Ui.btn_Play();
-        Frame();
-        Ui.btn_Go();
+        PlayAndGo();
         DropBlock(2, 1, BlockType.Rubic);
         Assert.True(RunUntil(() => Game.getScore() == 1));
         Assert.Equal("2x", Game.multiplierText.text);
