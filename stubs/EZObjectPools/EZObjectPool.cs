@@ -7,8 +7,8 @@ namespace EZObjectPools
 {
     public class EZObjectPool : MonoBehaviour
     {
-        public GameObject Template;
-        public bool AutoResize;
+        GameObject Template;
+        bool AutoResize;
         public List<GameObject> ObjectList = new List<GameObject>();
 
         /// <summary>Makes a GameObject of that name holding the pool, with size inactive copies made at once.</summary>
