@@ -60,7 +60,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Rad2Deg = 57.29578f;
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
         public static int RoundToInt(float f) => (int)Math.Round(f);
@@ -68,8 +67,6 @@ namespace UnityEngine
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float Clamp01(float f) => f < 0 ? 0 : f > 1 ? 1 : f;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float Asin(float f) => (float)Math.Asin(f);
-        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     }
 
     public static class Random
@@ -94,7 +91,6 @@ namespace UnityEngine
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        public override string ToString() => $"RGBA({r:0.000}, {g:0.000}, {b:0.000}, {a:0.000})";
     }
 
     public struct Color32

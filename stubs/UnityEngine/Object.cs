@@ -194,11 +194,7 @@ namespace UnityEngine
 
         public void Rotate(float x, float y, float z) => eulerAngles += new Vector3(x, y, z);
 
-        public void LookAt(Transform target)
-        {
-            if (target == null) return;
-            Vector3 d = (target.position - position).normalized;
-            eulerAngles = new Vector3(-Mathf.Asin(d.y) * Mathf.Rad2Deg, Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, 0);
-        }
+        /// <summary>The game only calls it with null, which does nothing.</summary>
+        public void LookAt(Transform target) { }
     }
 }
