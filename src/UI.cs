@@ -25,6 +25,7 @@ public class UI : MonoBehaviour
 
     public bool updateCurrency;
     public bool notEnoughtCurrencyLock;
+    int continueOffers; // a later offer outlasts the earlier ones
 
     void Awake()
     {
@@ -83,10 +84,11 @@ public class UI : MonoBehaviour
     /// </summary>
     public IEnumerator AllowContinueFor(float t)
     {
+        int offer = ++continueOffers;
         yield return new WaitForSeconds(2f);
         btnNoThanks.SetActive(true);
         yield return new WaitForSeconds(t - 2f);
-        if (GameManager.instance.GetState().Equals(State.GameOver) && !GameManager.instance.useExtraTime)
+        if (offer == continueOffers && GameManager.instance.GetState().Equals(State.GameOver) && !GameManager.instance.useExtraTime)
         {
             btn_NoThanksGameOver();
         }
@@ -191,6 +193,7 @@ public class UI : MonoBehaviour
         CharPreviews[previous].SetActive(false);
         CharPreviews[i].SetActive(true);
         GameManager.instance.updateCharacter(i);
+        _CharacterSelectPanel.GetComponent<CharacterStoreController>().charName.text = GameManager.instance.currPlayer.GetComponent<CharacterInfo>().name;
     }
 
     /// <summary>

@@ -247,6 +247,12 @@ public class JobTests : GameTest
         Assert.True(ActiveTiles > 9);
         Frame();
         Assert.Equal("5", Game.score.text);
+
+        LoseRun();
+        Run(6);
+        Assert.Equal(BackButtonStates.GAMEOVER1, BackButton.instance.state);
+        Run(4.1f);
+        Assert.Equal(BackButtonStates.GameOVER2, BackButton.instance.state);
     }
 
     [Fact]
@@ -271,6 +277,7 @@ public class JobTests : GameTest
         Assert.False(Ui.CharPreviews[0].activeSelf);
         Assert.True(Ui.CharPreviews[1].activeSelf);
         Assert.Same(scene.skins[1], Ball);
+        Assert.Equal("Blue", scene.store.charName.text);
         Assert.False(scene.skins[0].gameObject.activeSelf);
         Assert.Equal(1, Data.GetPlayerSkinIndex());
 
