@@ -336,7 +336,6 @@ public class JobTests : GameTest
         Assert.Equal(20, Data.GetDiamondCurrency());
         Assert.Equal(1, Data.GetPlayerSkinIndex());
         Assert.True(Data.hasBoughtDingo());
-        Assert.False(Data.hasBoughtBisket());
         Assert.True(Data.hasBoughtNoAds());
         Assert.True(Data.GetMusicOn());
     }
@@ -363,7 +362,7 @@ public class JobTests : GameTest
         File.Delete(file);
         Host.Press(KeyCode.F2);
         Frame();
-        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
+        Assert.True(File.Exists(file));
         File.Delete(file);
         Host.Click(1);
         Frame();

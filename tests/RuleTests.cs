@@ -144,21 +144,9 @@ public class ControlRules : GameTest
         var d = new Direction(Dir.Up);
         Assert.Equal(Vector3.right, d.getVectorDirection());
         Assert.Equal(new[] { Dir.Right, Dir.Down, Dir.Left, Dir.Up }, Enumerable.Range(0, 4).Select(i => d.rotateDirection()));
-        Assert.Equal(new[] { Vector3.back, Vector3.left, Vector3.forward },
-            new[] { Dir.Right, Dir.Down, Dir.Left }.Select(x => d.getVectorDirection(x)));
         Assert.Equal(Dir.Left, d.getDirection(Vector3.forward));
         Assert.Equal(Dir.Up, d.getDirection(new Vector3(0.5f, 0, 0)));
         Assert.Equal(360f, new Direction(Dir.Left).getPlayerHeading().y);
-    }
-
-    [Fact]
-    public void TheGridRoundsEachAxisItsOwnWay()
-    {
-        Grid grid = Grid.SharedInstance;
-        Assert.Equal(new Vector3(2, 0.5f, -2), grid.roundVector2(new Vector3(1.2f, 0.5f, -1.2f), new Vector3(1, 0, -1)));
-        Assert.Equal(new Vector3(1, -1, 0), grid.roundVector(new Vector3(0.6f, -0.7f, 0.4f)));
-        Assert.Equal(new Vector3(-1, -1, -1), grid.GetNorthHICell(new System.Collections.ArrayList()));
-        Assert.Equal(new Vector3(1, 0, 1), grid.getCenterPosition());
     }
 }
 

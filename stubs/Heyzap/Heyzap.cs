@@ -1,5 +1,6 @@
-// A plain stand-in for the Heyzap ad service, called from AdManager.cs. No ads are shown: each call
-// prints one line, so a run shows which ads the game asked for.
+// A plain stand-in for the Heyzap ad service, called from AdManager.cs. No ads are shown: each start,
+// fetch, show, hide and destroy prints one line, so a run shows which ads the game asked for;
+// IsAvailable() and SetDisplayListener() print nothing.
 using System;
 
 namespace Heyzap

@@ -9,6 +9,5 @@ namespace UnityEngine.UI
 
     public class Text : Behaviour
     {
-        public string text;
     }
 }

@@ -58,9 +58,9 @@ namespace UnityEngine
         public HeaderAttribute(string header) { }
     }
 
-    public enum KeyCode { None, Escape, F1, F2 }
-    public enum RuntimePlatform { WindowsPlayer, Android, IPhonePlayer }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { Escape, F2 }
+    public enum RuntimePlatform { WindowsPlayer, Android }
+    public enum TouchPhase { Began, Ended }
 
     public struct Touch
     {

@@ -68,7 +68,6 @@ namespace UnityEngine
             Input.Clear();
             Time.time = Time.fixedTime = 0;
             Time.frameCount = 0;
-            Heyzap.HeyzapAds.started = false;
         }
 
         public static void UsePrefs(string file) => PlayerPrefs.Load(file);

@@ -20,7 +20,6 @@ namespace UnityEngine
         static bool IsNull(Object o) => (object)o == null || o.destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => id;
 
@@ -181,7 +180,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get => rotation.euler; set => rotation.euler = value; }
         public Vector3 localEulerAngles { get => rotation.euler; set => rotation.euler = value; }
-        public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 

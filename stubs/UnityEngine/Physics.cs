@@ -9,8 +9,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger;
-        public Vector3 center;
-        internal Vector3 Center => transform.position + center;
+        internal Vector3 Center => transform.position;
         internal virtual Vector3 Half => Vector3.zero;
         internal bool Live => !destroyed && gameObject.activeInHierarchy;
     }
@@ -39,7 +38,7 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity;
         public float angularDrag;
-        public bool isKinematic, useGravity = true;
+        public bool isKinematic;
         public RigidbodyConstraints constraints;
         public void MovePosition(Vector3 position) => transform.position = position;
         internal bool Frozen(int axis) => (constraints & (RigidbodyConstraints)(2 << axis)) != 0;
@@ -48,15 +47,12 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112
     }
 
     public class Collision
     {
         public Collider collider;
-        public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
     }
 
@@ -65,7 +61,6 @@ namespace UnityEngine
         public Collider collider;
         public float distance;
         public Vector3 point;
-        public Transform transform => collider.transform;
     }
 
     public static class Physics
@@ -109,7 +104,7 @@ namespace UnityEngine
             foreach (Rigidbody rb in Moving())
             {
                 Vector3 v = rb.velocity;
-                if (rb.useGravity) v += gravity * dt;
+                v += gravity * dt;
                 for (int i = 0; i < 3; i++) if (rb.Frozen(i)) v[i] = 0;
                 rb.velocity = v;
                 rb.transform.position += v * dt;

@@ -23,7 +23,7 @@ public class iTween : MonoBehaviour
         tween.args = args;
         tween.startY = target.transform.position.y;
         tween.targetY = System.Convert.ToSingle(args["y"]);
-        tween.duration = args.ContainsKey("time") ? System.Convert.ToSingle(args["time"]) : 1f;
+        tween.duration = System.Convert.ToSingle(args["time"]);
     }
 
     /// <summary>Each call turns the target a step toward args["rotation"] (Euler angles).</summary>
@@ -37,7 +37,7 @@ public class iTween : MonoBehaviour
     {
         elapsed += Time.deltaTime;
         Vector3 p = transform.position;
-        p.y = Mathf.Lerp(startY, targetY, duration > 0 ? elapsed / duration : 1);
+        p.y = Mathf.Lerp(startY, targetY, elapsed / duration);
         transform.position = p;
         if (elapsed < duration) return;
         Destroy(this);
