@@ -699,8 +699,8 @@ public class Block : MonoBehaviour
         //that object will be the first block in the chain
         if (hitted.Count > 1)
         {
-            // The list grows while it is looped over, and each item is removed after its turn, so
-            // the index skips entries; only the visited ones go into toRubic.
+            // The list grows while it is looped over; each item is removed after its turn and the
+            // index steps back, so every block found goes into toRubic.
             for (int i = 0; i < hitted.Count; i++)
             {
                 GameObject action = hitted[i] as GameObject;
@@ -722,6 +722,7 @@ public class Block : MonoBehaviour
                 }
 
                 hitted.Remove(action);
+                i--;
                 toRubic.Add(action);
 
             }

@@ -24,9 +24,8 @@ public class CameraRotation : MonoBehaviour
 
         RaycastHit hit;
         Vector3 camPos = transform.position - _lookat.position;
-        // The ray goes from the target toward the camera, with no length limit, so it can hit
-        // something behind the camera too.
-        if (Physics.Raycast(_lookat.position, camPos, out hit))
+        // The ray goes from the target toward the camera and ends at the camera.
+        if (Physics.Raycast(_lookat.position, camPos, out hit, camPos.magnitude))
         {
 
 

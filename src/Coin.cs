@@ -2,14 +2,16 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The rotating flag keeps OnEnable from starting a second coroutine while Start's one is running;
+/// The rotating flag keeps Start and OnEnable from starting a second coroutine while one is running;
 /// OnDisable clears it so the loop ends.
 /// </summary>
 public class Coin : MonoBehaviour {
 	private bool rotating;
 
 	void Start () {
-		StartCoroutine(Rotate());
+		if (!rotating) {
+			StartCoroutine(Rotate());
+		}
 	}
 
 	void OnEnable () {

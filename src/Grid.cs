@@ -191,8 +191,9 @@ player.MakePlayerFallTowardsGrid();
             break;
           }
 
-          // A new random candidate is tried each frame until one has Ground beneath it. The list
-          // only ends the loop if it is empty.
+          // A candidate without Ground beneath it is dropped and another is tried next frame; the
+          // loop ends when one has Ground or none is left.
+          adjPos2.RemoveAt(idx);
           yield return new WaitForEndOfFrame();
         }
       }

@@ -198,8 +198,8 @@ public class Ground : MonoBehaviour
 		}
 		else if (other.collider.tag.Equals("Block"))
 		{
-	    	blockOnground = false;
 	    	nBlocksOnGround--;
+	    	blockOnground = nBlocksOnGround > 0;
 		}
     }
     void OnDisable()

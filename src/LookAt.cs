@@ -139,9 +139,9 @@ public class LookAt : MonoBehaviour
             Vector3 camDir = this.transform.position - _lookat.position;
 
             RaycastHit rhCamera;
-            // The ray runs from the player toward the camera, and only the first collider it hits
-            // is checked.
-            if (Physics.Raycast(_lookat.position, camDir, out rhCamera) && rhCamera.collider.tag.Equals("Block"))
+            // The ray runs from the player to the camera, and only the first collider it hits is
+            // checked.
+            if (Physics.Raycast(_lookat.position, camDir, out rhCamera, camDir.magnitude) && rhCamera.collider.tag.Equals("Block"))
             {
                 Block b = rhCamera.collider.GetComponent<Block>();
                 if (!b.inAir)

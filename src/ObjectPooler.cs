@@ -23,12 +23,14 @@ public class ObjectPooler : MonoBehaviour
 
     public void Awake()
     {
-        // The first instance claims the slot and any later copy destroys itself, though the rest
-        // of Awake still runs on that copy this frame.
+        // The first instance claims the slot and any later copy destroys itself and stops here.
         if (SharedInstance == null)
             SharedInstance = this;
         else if (SharedInstance != this)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         DontDestroyOnLoad(gameObject);
 

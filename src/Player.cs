@@ -417,6 +417,7 @@ public class Player : MonoBehaviour
                     break;
                 RaycastHit _hit = hits[0];
 
+                bool b = true;
                 if (!set.Contains(_hit.collider.name) && _hit.collider.tag.Equals("Block"))
                 {
                     set.Add(_hit.collider.name);
@@ -427,13 +428,13 @@ public class Player : MonoBehaviour
                         {
                             blocks.Add(_hit.collider.gameObject);
                             pos = _hit.collider.transform.position;
+                            b = false;
                         }
                     }
 
 
                 }
 
-                bool b = true;
                 for (int i = 1; i < hits.Length; i++)
                 {
 

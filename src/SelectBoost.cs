@@ -51,9 +51,12 @@ public class SelectBoost : MonoBehaviour
         {
             for (int i = 0; i < items.Count; i++)
             {
-                // Frees slots without a refund and without touching queues or isWorking.
+                // Frees slots without a refund and without touching isWorking.
                 RemoveBoostWithoutPayback(i);
             }
+            // Queued refunds point at the slots just freed, so they are dropped too.
+            outqueue.Clear();
+            out_itemIds.Clear();
             descriptionText.text = string.Empty;
         }
     }
@@ -123,7 +126,7 @@ public class SelectBoost : MonoBehaviour
                     // Pay & Wait for the transaction to finnish
                     // Meaning all before items in the buying process is processed and if there is none (previous transactions)
                     // the transaction can process the buying of this item
-                    StartCoroutine(PlayerDataManager.instance.PayCurrency(tmpitem.getPrice(), this));
+                    PlayerDataManager.instance.StartCoroutine(PlayerDataManager.instance.PayCurrency(tmpitem.getPrice(), this));
                     // Waits for isWorking to clear, then pulls the next queued purchase.
                     StartCoroutine(_InWaitForTransactionToFinish(b));
 
@@ -134,8 +137,9 @@ public class SelectBoost : MonoBehaviour
                 else if (!UI.instance.notEnoughtCurrencyLock)
                 {
                     // The not-enough-currency coroutine is given this instance; the queue stays
-                    // blocked until isWorking is cleared again.
-                    StartCoroutine(UI.instance.notEnoughCurrency(this));
+                    // blocked until isWorking is cleared again. It runs on the UI, so hiding the
+                    // booster panel does not stop it.
+                    UI.instance.StartCoroutine(UI.instance.notEnoughCurrency(this));
                     StartCoroutine(_InWaitForTransactionToFinish(b));
                 }
                 // Only the first free slot is used; with every slot full the item is dropped.
@@ -199,7 +203,7 @@ public class SelectBoost : MonoBehaviour
         _SelectedBoost returntmp_ = null;
 	    if (isWorking)
 	    {
-            if (!out_itemIds.Contains(tmp_.item.id))
+            if (tmp_.item != null && !out_itemIds.Contains(tmp_.item.id))
             {
                 outqueue.Add(tmp_);
                 out_itemIds.Add(tmp_.item.id);
@@ -208,7 +212,7 @@ public class SelectBoost : MonoBehaviour
 	    }
         if (outqueue.Count > 0)
         {
-            if (!out_itemIds.Contains(tmp_.item.id))
+            if (tmp_.item != null && !out_itemIds.Contains(tmp_.item.id))
             {
                 outqueue.Add(tmp_);
                 out_itemIds.Add(tmp_.item.id);
@@ -229,7 +233,7 @@ public class SelectBoost : MonoBehaviour
             }
             // Set before the refund starts so removals during the animation are queued.
             isWorking = true;
-            StartCoroutine(PlayerDataManager.instance.RestoreCurrency(returntmp_.item.getPrice(), this));
+            PlayerDataManager.instance.StartCoroutine(PlayerDataManager.instance.RestoreCurrency(returntmp_.item.getPrice(), this));
             StartCoroutine(_OutWaitForTransactionToFinish(returntmp_)); // Wait for this outstanding transacion (payin) to finnish
 
             returntmp_.img.enabled = false;
@@ -319,7 +323,7 @@ public class _SelectedBoost
         item = _item;
         isOccupied = true;
 		// Uses img before the null check below, so img must be set by AddStandardImage first.
-		img.sprite = Object.Instantiate(_item.img).sprite;
+		img.sprite = _item.img.sprite;
 		img.gameObject.transform.localScale = _item.img.gameObject.transform.localScale;
 		if (img != null)
         {

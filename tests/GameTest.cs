@@ -110,6 +110,17 @@ public abstract class GameTest : IDisposable
         Run(1.5f);
     }
 
+    /// <summary>After Go: the run lost, home, and the booster screen again.</summary>
+    protected static void LoseRunAndPlayAgain()
+    {
+        Assert.True(RunUntil(() => Game.GetState() == State.Play));
+        LoseRun();
+        Ui.btn_Home();
+        Run(1.5f);
+        Ui.btn_Play();
+        Frame();
+    }
+
     protected static void GiveDiamonds(int n)
     {
         Data.addCurrency(n);

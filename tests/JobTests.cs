@@ -134,6 +134,7 @@ public class JobTests : GameTest
         Ui.btn_Play();
         Frame();
         SelectBoost select = Ui.boostItems;
+        int objects = GameObject.FindGameObjectsWithTag("Untagged").Length;
 
         select.AddBoost(scene.boosters[0]);
         select.AddBoost(scene.boosters[1]);
@@ -142,6 +143,7 @@ public class JobTests : GameTest
         Assert.Equal(30, Data.GetDiamondCurrency());
         Assert.True(scene.boosters[0].isUsed && scene.boosters[1].isUsed);
         Assert.Equal("30", Ui.currencyText.text);
+        Assert.Equal(objects, GameObject.FindGameObjectsWithTag("Untagged").Length);
 
         select.RemoveBoost(0);
         Run(1);
@@ -183,13 +185,15 @@ public class JobTests : GameTest
     {
         PlayAndGo();
         Grid.SharedInstance.spawnGroundBlock(new Vector3(3, 0, 1));
-        Block first = DropBlock(2, 1), second = DropBlock(3, 1);
+        Grid.SharedInstance.spawnGroundBlock(new Vector3(4, 0, 1));
+        Block first = PlaceBlock(2, 1), second = PlaceBlock(3, 1), third = PlaceBlock(4, 1);
         Assert.True(RunUntil(() => Game.GetState() == State.Play));
         Frame();
 
         Assert.False(first.gameObject.activeSelf);
         Assert.True(second.gameObject.activeSelf);
         Assert.Equal(BlockType.Rubic, second.type);
+        Assert.False(third.gameObject.activeSelf);
         Assert.True(SoundManager.instance._TransformRubicEffect.isPlaying);
     }
 

@@ -21,6 +21,48 @@ public class BoosterRules : GameTest
     }
 
     [Fact]
+    public void GoRightAfterAPaymentOrARefusalLeavesTheQueueFree()
+    {
+        GiveDiamonds(40);
+        Ui.btn_Play();
+        Frame();
+        Ui.boostItems.AddBoost(scene.boosters[0]);
+        Frame();
+        Ui.btn_Go();
+        Run(0.5f);
+        Assert.Equal(10, Data.GetDiamondCurrency());
+        Assert.False(Ui.boostItems.isWorking);
+        LoseRunAndPlayAgain();
+        Ui.boostItems.AddBoost(scene.boosters[1]);
+        Frame();
+        Ui.btn_Go();
+        Run(1.5f);
+        Assert.False(Ui.notEnoughtCurrencyLock || Ui.boostItems.isWorking);
+    }
+
+    [Fact]
+    public void TakingBackAnEmptySlotDoesNothing()
+    {
+        GiveDiamonds(100);
+        Ui.btn_Play();
+        Frame();
+        Ui.boostItems.AddBoost(scene.boosters[0]);
+        Ui.boostItems.RemoveBoost(2);
+        Run(1);
+        Assert.Equal(70, Data.GetDiamondCurrency());
+
+        // A take-back queued behind a payment is dropped with the slots when the next run is prepared.
+        Ui.boostItems.AddBoost(scene.boosters[1]);
+        Ui.boostItems.RemoveBoost(0);
+        Run(1);
+        Ui.btn_Go();
+        LoseRunAndPlayAgain();
+        Ui.boostItems.RemoveBoost(0);
+        Run(1);
+        Assert.Equal(30, Data.GetDiamondCurrency());
+    }
+
+    [Fact]
     public void WhatWasPaidAndNotPlayedIsRefundedOnQuit()
     {
         GiveDiamonds(100);
@@ -42,11 +84,7 @@ public class BoosterRules : GameTest
         Ui.boostItems.AddBoost(scene.boosters[0]);
         Run(1);
         Ui.btn_Go();
-        Assert.True(RunUntil(() => Game.GetState() == State.Play));
-        LoseRun();
-        Ui.btn_Home();
-        Run(1.5f);
-        Ui.btn_Play();
+        LoseRunAndPlayAgain();
         Assert.False(scene.boosters[0].isUsed);
         Assert.False(((_SelectedBoost)Ui.boostItems.items[0]).isOccupied);
         Assert.Equal(70, Data.GetDiamondCurrency());
@@ -213,6 +251,20 @@ public class BoardRules : GameTest
         Block kept = first.gameObject.activeSelf ? first : second;
         Assert.Equal(BlockType.Rubic, kept.type);
         Assert.True(SoundManager.instance._TransformRubicEffect.isPlaying);
+    }
+
+    [Fact]
+    public void APushedBlockMeetingARowAbsorbsTheWholeRow()
+    {
+        Grid.SharedInstance.spawnGroundBlock(new Vector3(3, 0, 1));
+        Grid.SharedInstance.spawnGroundBlock(new Vector3(4, 0, 1));
+        Block first = PlaceBlock(2, 1), second = PlaceBlock(3, 1), third = PlaceBlock(4, 1);
+        Assert.True(RunUntil(() => !first.inAir && !second.inAir && !third.inAir, 3));
+        Run(0.1f);
+        Ball.transform.position = new Vector3(1.4f, 1, 1);
+        Frame();
+        Assert.Equal(BlockType.Rubic, first.type);
+        Assert.False(second.gameObject.activeSelf || third.gameObject.activeSelf);
     }
 
     [Fact]
