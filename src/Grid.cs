@@ -478,7 +478,7 @@ public Vector3 roundVector(Vector3 v){
 /// For each axis, a positive roundTo rounds up, a negative one rounds down, and zero leaves the
 /// value unrounded.
 /// </summary>
-public Vector3 roundVector2(Vector3 v, Vector3 roundTo){
+public Vector3 roundVectorPerAxis(Vector3 v, Vector3 roundTo){
   float x = v.x;
   float y = v.y;
   float z = v.z;

@@ -13,16 +13,16 @@ using UnityEngine.UI;
 public class RestoreState
 {
     public GameObject _ground;
-    public Vector3 oppDir;
+    public Vector3 heading;
     public float score;
     public bool boostSpeed;
     public bool boostTimer;
     public bool boostRubic;
 
-    public RestoreState(GameObject lastGround, Vector3 _Oppdir, float _Score, bool speed, bool timer, bool rubic)
+    public RestoreState(GameObject lastGround, Vector3 _Heading, float _Score, bool speed, bool timer, bool rubic)
     {
         _ground = lastGround;
-        oppDir = _Oppdir;
+        heading = _Heading;
         score = _Score;
         boostSpeed = speed;
         boostTimer = timer;
@@ -69,7 +69,7 @@ public class Player : MonoBehaviour
 
     bool attemptBlocksAhead;
     bool hasSwitchedDirectionDuringBlocksAhead;
-    public bool doRestrictMovementChangeWhileColldingWithBlock;
+    public bool doRestrictMovementChangeWhileCollidingWithBlock;
 
     Vector3 startPosition = Vector3.zero;
 
@@ -110,7 +110,7 @@ public class Player : MonoBehaviour
 
         // handle tap input
 
-        if (Input.GetMouseButtonDown(0) && !doRestrictMovementChangeWhileColldingWithBlock)
+        if (Input.GetMouseButtonDown(0) && !doRestrictMovementChangeWhileCollidingWithBlock)
         {
             // The heading turns at once, but velocity follows lastDir, which changes only after
             // the alignment coroutine finishes.
@@ -200,21 +200,21 @@ public class Player : MonoBehaviour
         switch (currDir.getDirection(lastDir))
         {
             case Dir.Up:
-                alignPos = Grid.SharedInstance.roundVector2(alignPos, new Vector3(1f, 0, 0));
+                alignPos = Grid.SharedInstance.roundVectorPerAxis(alignPos, new Vector3(1f, 0, 0));
 
                 break;
 
             case Dir.Right:
-                alignPos = Grid.SharedInstance.roundVector2(alignPos, new Vector3(0, 0, -1f));
+                alignPos = Grid.SharedInstance.roundVectorPerAxis(alignPos, new Vector3(0, 0, -1f));
 
                 break;
             case Dir.Left:
-                alignPos = Grid.SharedInstance.roundVector2(alignPos, new Vector3(0, 0, 1f));
+                alignPos = Grid.SharedInstance.roundVectorPerAxis(alignPos, new Vector3(0, 0, 1f));
 
                 break;
 
             case Dir.Down:
-                alignPos = Grid.SharedInstance.roundVector2(alignPos, new Vector3(-1f, 0, 0));
+                alignPos = Grid.SharedInstance.roundVectorPerAxis(alignPos, new Vector3(-1f, 0, 0));
 
                 break;
 
@@ -364,7 +364,7 @@ public class Player : MonoBehaviour
         updateWait = false;
         attemptBlocksAhead = false;
         hasSwitchedDirectionDuringBlocksAhead = false;
-        doRestrictMovementChangeWhileColldingWithBlock = false;
+        doRestrictMovementChangeWhileCollidingWithBlock = false;
         hasReachedNextPosition = true;
         hasSwitchedDirection = false;
         currDir = new Direction(startDir);
