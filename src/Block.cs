@@ -440,9 +440,9 @@ public class Block : MonoBehaviour
         {
             // Beyond 4 units, volume falls linearly, e.g. distance 6 gives 1 - 2/4 = 0.5; it never
             // drops below 0.5.
-            float __vol = (1- (dist - maxDist) / (maxDist*1)) * maxVolume;
-            __vol = __vol < 0.5f ? 0.5f : __vol;
-            SoundManager.instance.playExplosionEffect(__vol);
+            float volume = (1- (dist - maxDist) / (maxDist*1)) * maxVolume;
+            volume = volume < 0.5f ? 0.5f : volume;
+            SoundManager.instance.playExplosionEffect(volume);
         }
 
         explodeAdjacentObjects(this.transform.position);
@@ -537,14 +537,14 @@ public class Block : MonoBehaviour
         else if (other.collider.tag.Equals("Block"))
         {
             //other was placed first on the ground
-            Vector3 playerPosition = transform.position;
-            Vector3 playerOfOtherBlock =
-                (-1) * (other.collider.transform.position - playerPosition).normalized;
+            Vector3 blockPosition = transform.position;
+            Vector3 fromOtherBlock =
+                (-1) * (other.collider.transform.position - blockPosition).normalized;
             // Only the vertical part is kept: a value below -0.3, or the other block above y 1,
             // means the other block sits on top of this one.
-            playerOfOtherBlock.x = playerOfOtherBlock.z = 0;
+            fromOtherBlock.x = fromOtherBlock.z = 0;
 
-            if (playerOfOtherBlock.y < -0.3f || other.transform.position.y > 1f)
+            if (fromOtherBlock.y < -0.3f || other.transform.position.y > 1f)
             {
                 other.collider.GetComponent<Block>().onTopOfBlock = true;
             }
@@ -595,9 +595,9 @@ public class Block : MonoBehaviour
 
         foreach (GameObject go in blocks)
         {
-            Vector3 gold = go.transform.position;
-            gold.y = player.transform.position.y;
-            float dist = Mathf.Abs(Vector3.Distance(player.transform.position, gold));
+            Vector3 flatPos = go.transform.position;
+            flatPos.y = player.transform.position.y;
+            float dist = Mathf.Abs(Vector3.Distance(player.transform.position, flatPos));
             if (dist < maxDist)
             {
                 list.Add(go);
@@ -678,7 +678,7 @@ public class Block : MonoBehaviour
         RaycastHit[] hits;
         hits = Physics.RaycastAll(pl.transform.position, vd, 1.5f, 1 << 8);
 
-        ArrayList hitted = new ArrayList();
+        ArrayList hitBlocks = new ArrayList();
         ArrayList toRubic = new ArrayList();
 
         HashSet<string> set = new HashSet<string>();
@@ -689,7 +689,7 @@ public class Block : MonoBehaviour
             if (!set.Contains(hit.collider.name))
             {
                 Block b = hit.collider.gameObject.GetComponent<Block>();
-                hitted.Add(hit.collider.gameObject);
+                hitBlocks.Add(hit.collider.gameObject);
                 set.Add(hit.collider.name);
             }
         }
@@ -697,16 +697,16 @@ public class Block : MonoBehaviour
         //if theres more than one
         //then for each object
         //that object will be the first block in the chain
-        if (hitted.Count > 1)
+        if (hitBlocks.Count > 1)
         {
             // The list grows while it is looped over; each item is removed after its turn and the
             // index steps back, so every block found goes into toRubic.
-            for (int i = 0; i < hitted.Count; i++)
+            for (int i = 0; i < hitBlocks.Count; i++)
             {
-                GameObject action = hitted[i] as GameObject;
+                GameObject current = hitBlocks[i] as GameObject;
 
                 RaycastHit[] nexthits;
-                nexthits = Physics.RaycastAll(action.transform.position, vd, 1.5f, 1 << 8);
+                nexthits = Physics.RaycastAll(current.transform.position, vd, 1.5f, 1 << 8);
 
                 if (nexthits.Length > 0)
                 {
@@ -715,15 +715,15 @@ public class Block : MonoBehaviour
 
                         if (!set.Contains(hit.collider.name))
                         {
-                            hitted.Add(hit.collider.gameObject);
+                            hitBlocks.Add(hit.collider.gameObject);
                             set.Add(hit.collider.name);
                         }
                     }
                 }
 
-                hitted.Remove(action);
+                hitBlocks.Remove(current);
                 i--;
-                toRubic.Add(action);
+                toRubic.Add(current);
 
             }
         }

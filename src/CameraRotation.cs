@@ -23,9 +23,9 @@ public class CameraRotation : MonoBehaviour
         }
 
         RaycastHit hit;
-        Vector3 camPos = transform.position - _lookat.position;
+        Vector3 camDir = transform.position - _lookat.position;
         // The ray goes from the target toward the camera and ends at the camera.
-        if (Physics.Raycast(_lookat.position, camPos, out hit, camPos.magnitude))
+        if (Physics.Raycast(_lookat.position, camDir, out hit, camDir.magnitude))
         {
 
 

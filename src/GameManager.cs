@@ -84,9 +84,9 @@ public class GameManager : MonoBehaviour {
 		if(Input.GetKeyDown(KeyCode.F2) || Input.GetMouseButtonDown(1)) {
 				// Time.deltaTime makes the file name differ between captures only by chance; equal
 				// values overwrite.
-				string tt = "Privira_img_" + Time.deltaTime + ".png";
-				ScreenCapture.CaptureScreenshot(tt);
-				Debug.LogError(tt);
+				string fileName = "Privira_img_" + Time.deltaTime + ".png";
+				ScreenCapture.CaptureScreenshot(fileName);
+				Debug.LogError(fileName);
 				Debug.Break();
 		}
 	}
@@ -98,8 +98,8 @@ public class GameManager : MonoBehaviour {
 	public IEnumerator MonitorScore() {
 		while(true) {
 			if(gameState.Equals(State.Play)) {
-				int _s = Mathf.RoundToInt(fScore);
-				score.text = _s.ToString();
+				int roundedScore = Mathf.RoundToInt(fScore);
+				score.text = roundedScore.ToString();
 			}
 			yield return new WaitForEndOfFrame();
 		}
@@ -232,22 +232,22 @@ public class GameManager : MonoBehaviour {
 
 			// Rounded before fScore is reset so the saved best score, the shown score and the
 			// continue check use the same value.
-			int _s = Mathf.RoundToInt(fScore);
+			int roundedScore = Mathf.RoundToInt(fScore);
 
             //Save BestScore
-            PlayerDataManager.instance.CompareBestScore (_s);
+            PlayerDataManager.instance.CompareBestScore (roundedScore);
             bestScore.text = "Best: " + PlayerDataManager.instance.LoadNewBestScore().ToString (); 
 
-            GO_score.text = _s.ToString();
+            GO_score.text = roundedScore.ToString();
 
             fScore = 0;
 			// Zero, not 1; Play sets it back to 1 before the next run.
 			comboMultiplier = 0;
-			score.text = _s.ToString ();
+			score.text = roundedScore.ToString ();
 			useExtraTime = false;	//reset the extra-time logic available to, whereby player watches an ad to gain extra time
 
 			//Set whether Ads can be activated or not
-			if(_s >= _LowCapContinue) {
+			if(roundedScore >= _LowCapContinue) {
 				ui.GameOverPanel.GetComponent<GameOverUI>().ActivateScene(0);
 				StartCoroutine(ui.AllowContinueFor(10f));
                 BackButton.instance.setState(BackButtonStates.GAMEOVER1);

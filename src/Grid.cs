@@ -154,15 +154,15 @@ player.MakePlayerFallTowardsGrid();
       bool spawnCoin = (cnormal <= GameManager.instance._Prob_SpawnCoin) ? true : false;
       if(spawnCoin){
        Vector3[] adjPos = getAdjacentPositions(player.gameObject.transform.position, 0.6f);
-        List<Vector3> adjPos2 = adjPos.ToList();
+        List<Vector3> candidates = adjPos.ToList();
         while (true) {
-          if(adjPos2.Count == 0){
+          if(candidates.Count == 0){
             break;
           }
           //Choose random pos
-          int idx = Random.Range(0, adjPos2.Count);
+          int idx = Random.Range(0, candidates.Count);
 
-          Vector3 pos = adjPos2[idx];
+          Vector3 pos = candidates[idx];
           // The ray starts at height 15 and is 20 long, so it reaches y = -5 and finds any Ground
           // tile below the chosen spot.
           pos.y = 15;
@@ -174,7 +174,7 @@ player.MakePlayerFallTowardsGrid();
             {
               if (r.collider.tag.Equals("Ground"))
               {
-                Vector3 p = adjPos2[idx];
+                Vector3 p = candidates[idx];
                 // The diamond is placed on whole-number x and z so it lands on a cell centre.
                 p.x = Mathf.RoundToInt(p.x);
                 p.z = Mathf.RoundToInt(p.z);
@@ -193,7 +193,7 @@ player.MakePlayerFallTowardsGrid();
 
           // A candidate without Ground beneath it is dropped and another is tried next frame; the
           // loop ends when one has Ground or none is left.
-          adjPos2.RemoveAt(idx);
+          candidates.RemoveAt(idx);
           yield return new WaitForEndOfFrame();
         }
       }
@@ -604,11 +604,11 @@ public Vector3 roundVectorPerAxis(Vector3 v, Vector3 roundTo){
   public ArrayList CheckIfAdjPosIsWithinGrid(Vector3[] adjs)
   {
 
-    ArrayList idxToString = new ArrayList();
+    ArrayList validPositions = new ArrayList();
 
     foreach (Vector3 v in adjs)
     {
-      bool checkIft = true;
+      bool isFree = true;
 
       bool onGround = false;
       bool onCube = false;
@@ -621,17 +621,17 @@ public Vector3 roundVectorPerAxis(Vector3 v, Vector3 roundTo){
         }
         if (hit.collider.tag.Equals("Bomb") || hit.collider.tag.Equals("Block"))
         {
-          checkIft = false;
+          isFree = false;
         }
       }
-      //Keep positions above ground that are free (checkIft == true).
+      //Keep positions above ground that are free (isFree == true).
 
-      if (onGround && checkIft && !onCube)
+      if (onGround && isFree && !onCube)
       {
-        idxToString.Add(v);
+        validPositions.Add(v);
       }
     }
-    return idxToString;
+    return validPositions;
   }
 
   public void SetPlayerRef(Player p){

@@ -29,14 +29,14 @@ public class LookAt : MonoBehaviour
 
     public void ResetCamera()
     {
-        Vector3 playerTransform = _lookat.GetComponent<Player>().startPos;
+        Vector3 startPosition = _lookat.GetComponent<Player>().startPos;
         // A freezePos component equal to 1 pins that axis to 0 before the offset is added.
-        playerTransform.y = freezePos.y == 1 ? 0 : playerTransform.y;
-        playerTransform.x = freezePos.x == 1 ? 0 : playerTransform.x;
-        playerTransform.z = freezePos.z == 1 ? 0 : playerTransform.z;
+        startPosition.y = freezePos.y == 1 ? 0 : startPosition.y;
+        startPosition.x = freezePos.x == 1 ? 0 : startPosition.x;
+        startPosition.z = freezePos.z == 1 ? 0 : startPosition.z;
 
-        playerTransform += _offset;
-        transform.position = playerTransform;
+        startPosition += _offset;
+        transform.position = startPosition;
         relativeDist = transform.position - _lookat.position;
         startOffset = _offset;
         orbitAround = false;

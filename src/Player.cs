@@ -488,16 +488,16 @@ public class Player : MonoBehaviour
 
                 // The first block behind the one hit becomes the Rubic block with its explode
                 // timer reset; the block hit first is hidden.
-                GameObject realBomb = blocks[0] as GameObject;
+                GameObject rubicObj = blocks[0] as GameObject;
 
-                Block realBl = realBomb.GetComponent<Block>();
+                Block rubicBlock = rubicObj.GetComponent<Block>();
 
 
-                if (realBl != null)
+                if (rubicBlock != null)
                 {
 
-                    realBl.SetType(BlockType.Rubic);
-                    realBl.elapsedExplode = 0;
+                    rubicBlock.SetType(BlockType.Rubic);
+                    rubicBlock.elapsedExplode = 0;
 
                     SoundManager.instance.playRubicEffect();
                 }

@@ -199,49 +199,49 @@ public class SelectBoost : MonoBehaviour
             }
         }
 
-        _SelectedBoost tmp_ = items[i] as _SelectedBoost;
-        _SelectedBoost returntmp_ = null;
+        _SelectedBoost slot = items[i] as _SelectedBoost;
+        _SelectedBoost refundSlot = null;
 	    if (isWorking)
 	    {
-            if (tmp_.item != null && !out_itemIds.Contains(tmp_.item.id))
+            if (slot.item != null && !out_itemIds.Contains(slot.item.id))
             {
-                outqueue.Add(tmp_);
-                out_itemIds.Add(tmp_.item.id);
+                outqueue.Add(slot);
+                out_itemIds.Add(slot.item.id);
             }
             return;
 	    }
         if (outqueue.Count > 0)
         {
-            if (tmp_.item != null && !out_itemIds.Contains(tmp_.item.id))
+            if (slot.item != null && !out_itemIds.Contains(slot.item.id))
             {
-                outqueue.Add(tmp_);
-                out_itemIds.Add(tmp_.item.id);
+                outqueue.Add(slot);
+                out_itemIds.Add(slot.item.id);
             }
-            returntmp_ = outqueue[0];
+            refundSlot = outqueue[0];
             outqueue.RemoveAt(0);
-            out_itemIds.Remove(returntmp_.item.id);
+            out_itemIds.Remove(refundSlot.item.id);
         }
         else
         {
-            returntmp_ = tmp_;
+            refundSlot = slot;
         }
-	    if (returntmp_ != null)
+	    if (refundSlot != null)
 		{
-            if (returntmp_.item == null)
+            if (refundSlot.item == null)
             {
                 return;
             }
             // Set before the refund starts so removals during the animation are queued.
             isWorking = true;
-            PlayerDataManager.instance.StartCoroutine(PlayerDataManager.instance.RestoreCurrency(returntmp_.item.getPrice(), this));
-            StartCoroutine(_OutWaitForTransactionToFinish(returntmp_)); // Wait for this outstanding transacion (payin) to finnish
+            PlayerDataManager.instance.StartCoroutine(PlayerDataManager.instance.RestoreCurrency(refundSlot.item.getPrice(), this));
+            StartCoroutine(_OutWaitForTransactionToFinish(refundSlot)); // Wait for this outstanding transacion (payin) to finnish
 
-            returntmp_.img.enabled = false;
-            returntmp_.isOccupied = false;
+            refundSlot.img.enabled = false;
+            refundSlot.isOccupied = false;
             descriptionText.text = string.Empty;
-            returntmp_.item.SetIsUsed(false);
+            refundSlot.item.SetIsUsed(false);
             // Clearing the item makes a repeat removal of the same slot return early.
-            returntmp_.item = null;
+            refundSlot.item = null;
         }
     }
 
