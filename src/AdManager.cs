@@ -118,10 +118,9 @@ public class AdManager : MonoBehaviour
         this.hasRequestedBanner = false;
         this.hasRequestedInterstitial = false;
         this.hasRequestedReward = false;
-        var GameID = string.Empty;
         // Only the Android app ID is read here, on every platform; if it is left empty, Heyzap is
         // never started and no reward listener is set.
-        GameID = Android_App_ID; //should  be same
+        var GameID = Android_App_ID; //should  be same
         if (!GameID.Equals(string.Empty))
         {
             this.initAds = true;

@@ -31,7 +31,6 @@ public class BackButton : MonoBehaviour
         // Only Android reacts, on key release, so one press fires one step.
         if (Application.platform == RuntimePlatform.Android && Input.GetKeyUp(KeyCode.Escape))
         {
-            var gamestate = GameManager.instance.gameState;
             updateState();
         }
     }

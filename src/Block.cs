@@ -135,7 +135,6 @@ public class Block : MonoBehaviour
                 if (this.gameObject.layer == 10) return;
 
                 float dist = Vector3.Distance(transform.position, hit.point);
-                int playerLayer = 10;
                 if (Mathf.Abs(dist) < (0.75f) && this.playerCanPushIt)
                 {
                     ignoredCollision = player.playerCollider;
@@ -382,7 +381,7 @@ public class Block : MonoBehaviour
         undoIgnoreCollision = false;
         blockAhead = false;
         elapsedExplode = 0;
-        changeDigit((int) (elapsedExplode));
+        changeDigit((int) elapsedExplode);
         onTopOfBlock = false;
     }
 
@@ -399,7 +398,7 @@ public class Block : MonoBehaviour
     private IEnumerator Explode(float t)
     {
         elapsedExplode = 0;
-        changeDigit((int) (elapsedExplode));
+        changeDigit((int) elapsedExplode);
         // The countdown only advances while the game is in Play; with smoothDeltaTime and maxTime
         // 8, it takes about 8 s of play.
         while (elapsedExplode < t)
@@ -411,7 +410,7 @@ public class Block : MonoBehaviour
             else
             {
                 elapsedExplode += Time.smoothDeltaTime;
-                changeDigit((int) (elapsedExplode));
+                changeDigit((int) elapsedExplode);
                 yield return new WaitForEndOfFrame();
             }
 
@@ -440,7 +439,7 @@ public class Block : MonoBehaviour
         {
             // Beyond 4 units, volume falls linearly, e.g. distance 6 gives 1 - 2/4 = 0.5; it never
             // drops below 0.5.
-            float volume = (1- (dist - maxDist) / (maxDist*1)) * maxVolume;
+            float volume = (1- (dist - maxDist) / maxDist) * maxVolume;
             volume = volume < 0.5f ? 0.5f : volume;
             SoundManager.instance.playExplosionEffect(volume);
         }
@@ -688,7 +687,6 @@ public class Block : MonoBehaviour
             // Names are used for deduplication, so blocks with the same name count once.
             if (!set.Contains(hit.collider.name))
             {
-                Block b = hit.collider.gameObject.GetComponent<Block>();
                 hitBlocks.Add(hit.collider.gameObject);
                 set.Add(hit.collider.name);
             }

@@ -32,7 +32,6 @@ public class Coin : MonoBehaviour {
 
 	public IEnumerator Rotate() {
 		rotating = true;
-		Rigidbody rb = GetComponent<Rigidbody>();
 		// One step every 0.05 s, about 20 updates per second, independent of frame rate.
 		while (rotating) {
 			iTween.RotateUpdate(gameObject, iTween.Hash("rotation", Vector3.back));

@@ -59,7 +59,6 @@ public class Grid : MonoBehaviour
   {
 
     currentSpawnGrid = new Vector3[sizeX, sizeY];
-    Vector3 left = Vector3.zero; //Left is the leftmost position of all blocks
 
     // The pool's transform takes the board rotation, so the pooled tiles share that orientation.
     ObjectPooler.SharedInstance.transform.rotation = Quaternion.Euler(boardRotation.x, boardRotation.y, boardRotation.z);
@@ -95,7 +94,6 @@ public class Grid : MonoBehaviour
     nFadedInGrounds = 0;
     StartCoroutine(StartWhenFadedIn());
 
-    int count = 0;
     for (int x = 0; x < sizeX; x++)
     {
 
@@ -111,8 +109,6 @@ public class Grid : MonoBehaviour
         ground.transform.position = v;
 
         StartCoroutine(GroundFadeIn(ground));
-
-        count++;
 
       }
 
@@ -151,7 +147,7 @@ player.MakePlayerFallTowardsGrid();
       //So first check if a coin has to be spawned
       float cnormal = RandomFromDistribution.RandomRangeNormalDistribution(0, 1, RandomFromDistribution.ConfidenceLevel_e._95);
       // A coin is attempted when the normal draw on 0..1 falls at or below _Prob_SpawnCoin.
-      bool spawnCoin = (cnormal <= GameManager.instance._Prob_SpawnCoin) ? true : false;
+      bool spawnCoin = cnormal <= GameManager.instance._Prob_SpawnCoin;
       if(spawnCoin){
        Vector3[] adjPos = getAdjacentPositions(player.gameObject.transform.position, 0.6f);
         List<Vector3> candidates = adjPos.ToList();
@@ -235,15 +231,13 @@ player.MakePlayerFallTowardsGrid();
       //y-intercept modifies the number of block to be skipped
       //limit
       float nBombsToSpawn = 1.443936f + 0.3789576f * _score + 0.0135583f * (_score * _score);
-      nBombsToSpawn = nBombsToSpawn < (float)maxBombs ? nBombsToSpawn : (float)maxBombs;
+      nBombsToSpawn = nBombsToSpawn < maxBombs ? nBombsToSpawn : maxBombs;
       // The state is checked again here because the game can change state between the checks.
       if (GameManager.instance.GetState().Equals(State.Play))
       {
         // The wave size is drawn from 1 to nBombsToSpawn + 1 and rounded, so even at score 0 one
         // or two blocks can fall.
         int nSpawns = Mathf.RoundToInt(RandomFromDistribution.RandomRangeNormalDistribution(1, nBombsToSpawn + 1, RandomFromDistribution.ConfidenceLevel_e._95));
-        int fallDistance = 15;
-        Vector3 targetPos = player.gameObject.transform.position;
        
         for (int i = 0; i < nSpawns; i++)
         {
@@ -354,12 +348,10 @@ player.MakePlayerFallTowardsGrid();
     // This walks backwards so that RemoveAt(i) only shifts entries that have already been checked.
     for (int i = hVectors.Count - 1; i >= 0; i--)
     {
-      Vector3 g = ((Vector3)hVectors[(i)]);
+      Vector3 g = (Vector3)hVectors[i];
 
       //Check for cubes nearby
       ArrayList activeCubeV = ObjectPooler.SharedInstance.getActiveBlockCoordinates(g, 3);
-      float aX = g.x;
-      float aZ = g.z;
       bool invalidIdx = false;
       foreach (Vector3 v in activeCubeV)
       {
@@ -370,10 +362,7 @@ player.MakePlayerFallTowardsGrid();
         {
           continue;
         }
-        float vx = v.x;
-        float vz = v.z;
-
-        float distance = Vector3.Distance(new Vector3(vx, 0, vz), new Vector3(aX, 0, aZ));
+        float distance = Vector3.Distance(new Vector3(v.x, 0, v.z), new Vector3(g.x, 0, g.z));
         // On a grid with one unit between cells, a horizontal distance under 0.6 means the cube
         // sits in this same cell.
         if (Mathf.Abs(distance) < 0.6f)
@@ -394,7 +383,7 @@ player.MakePlayerFallTowardsGrid();
     //  Decide rubic or normal type
     if (hVectors.Count > 0)
     {
-      bool useRubic = (GameManager.instance._Prob_RubicType >= RandomFromDistribution.RandomRangeNormalDistribution(0, 1, RandomFromDistribution.ConfidenceLevel_e._95)) ? true : false;
+      bool useRubic = GameManager.instance._Prob_RubicType >= RandomFromDistribution.RandomRangeNormalDistribution(0, 1, RandomFromDistribution.ConfidenceLevel_e._95);
 
       GameObject pooledObject = ObjectPooler.SharedInstance.getCube();
 
@@ -535,13 +524,6 @@ public Vector3 roundVectorPerAxis(Vector3 v, Vector3 roundTo){
       
     //CANT WARRANT THAT GROUND IS SPAWNED BELOW 5 !!!
      r.isKinematic = false;
-    Vector3 old = Vector3.up;
-    Vector3 p = ground.transform.position;
-    p.y = 0;
-    // The int cast truncates toward zero, which differs from flooring for negative coordinates.
-    p.x = (int)p.x;
-    p.z = (int)p.z;
-
 
     // iTween calls FadeInComplete on this Grid with the tile as its parameter once the one-second
     // linear rise to y = 0 ends. That callback is what drives nFadedInGrounds.
@@ -743,10 +725,9 @@ public Vector3 roundVectorPerAxis(Vector3 v, Vector3 roundTo){
         new Vector3(x + 4, fallDistance, z + 4) };
 
     foreach(Vector3 p in adjPos){
-      // Rays start 3 units below the board and reach 5 units up, to y = 2, hitting only the layers
-      // in mask 2048. A cell is refilled only if no Ground that is not destroyed is found in that
-      // span.
-      RaycastHit[] hits = Physics.RaycastAll(p, Vector3.up, 5,2048);
+      // Rays start 3 units below the board and reach 5 units up, to y = 2, hitting only layer 11.
+      // A cell is refilled only if no Ground that is not destroyed is found in that span.
+      RaycastHit[] hits = Physics.RaycastAll(p, Vector3.up, 5, 1 << 11);
       if(hits.Length > 0){
         bool shouldSpawn = true;
         foreach(RaycastHit hit in hits){

@@ -217,8 +217,7 @@ public class Ground : MonoBehaviour
         isOccupiedByPlayer = false;
         // Stops any pending destroy routine so a reused tile does not carry over an old timer.
         StopAllCoroutines();
-        Color32 col = Color.white;
-        GetComponent<MeshRenderer>().materials[1].SetColor("_Color", col);
+        GetComponent<MeshRenderer>().materials[1].SetColor("_Color", Color.white);
         ResetVariables();
     }
 

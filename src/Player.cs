@@ -171,11 +171,9 @@ public class Player : MonoBehaviour
             return;
 
 
-        Vector3 saveDir = lastDir;
-
         // Velocity is set again every physics step, so the speed stays constant and collisions
         // cannot slow it.
-        rb.velocity = saveDir * movementSpeed;
+        rb.velocity = lastDir * movementSpeed;
 
     }
 
@@ -222,8 +220,6 @@ public class Player : MonoBehaviour
 
         alignPos.y = y;
 
-
-        Vector3 dir = (transform.position - alignPos).normalized * -1;
 
         int counter = 0;
         // The slide stops within 0.12 units or after 36 frames, so an unreachable target cannot
@@ -537,9 +533,9 @@ public class Player : MonoBehaviour
             gameObject.SetActive(false);
             // Boosts are inferred by exact float equality, so a value that differs even slightly
             // reads as false.
-            bool speed = movementSpeed == 2.75f ? true : false;
-            bool timer = GameManager.instance.explosionTime == GameManager.instance.standardExplosionTime + GameManager.instance.explosionBoostIncreaser ? true : false;
-            bool rubic = GameManager.instance._Prob_RubicType == 0.2f ? true : false;
+            bool speed = movementSpeed == 2.75f;
+            bool timer = GameManager.instance.explosionTime == GameManager.instance.standardExplosionTime + GameManager.instance.explosionBoostIncreaser;
+            bool rubic = GameManager.instance._Prob_RubicType == 0.2f;
             this._state = new RestoreState(pc.restoreObj, currDir.getPlayerHeading(), GameManager.instance.getScore(), speed, timer, rubic);
 
             GameManager.instance.ChangeState(State.GameOver);
