@@ -86,9 +86,9 @@ public class Ground : MonoBehaviour
         {
             // Distance is measured on the ground plane only, so a jumping player still counts as
             // on the tile until they move more than 0.8 away horizontally.
-            Vector3 x = player.transform.position; x.y = 0;
-            Vector3 y = transform.position; y.y = 0;
-            float d = Vector3.Distance(x, y);
+            Vector3 playerPos = player.transform.position; playerPos.y = 0;
+            Vector3 groundPos = transform.position; groundPos.y = 0;
+            float d = Vector3.Distance(playerPos, groundPos);
             if(d > 0.8f)
             {
                 isOccupiedByPlayer = false;

@@ -413,7 +413,7 @@ public class Player : MonoBehaviour
                     break;
                 RaycastHit _hit = hits[0];
 
-                bool b = true;
+                bool noNewBlock = true;
                 if (!set.Contains(_hit.collider.name) && _hit.collider.tag.Equals("Block"))
                 {
                     set.Add(_hit.collider.name);
@@ -424,7 +424,7 @@ public class Player : MonoBehaviour
                         {
                             blocks.Add(_hit.collider.gameObject);
                             pos = _hit.collider.transform.position;
-                            b = false;
+                            noNewBlock = false;
                         }
                     }
 
@@ -450,14 +450,14 @@ public class Player : MonoBehaviour
                             blocks.Add(hits[i].collider.gameObject);
                             pos = hits[i].collider.transform.position;
 
-                            b = false;
+                            noNewBlock = false;
                             break;
                         }
                     }
                 }
 
                 // The walk ends when no new grounded block is found in this step.
-                if (b)
+                if (noNewBlock)
                     break;
 
             }

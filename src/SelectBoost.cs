@@ -153,29 +153,28 @@ public class SelectBoost : MonoBehaviour
     {
         if (i < 0 || i >= items.Count)
         {
-            int neg = -1;
             // -1 means take the next queued refund; any other out-of-range index is logged and
             // ignored.
-            if (i == neg)
+            if (i == -1)
             {
                 _SelectedBoost tmp = outqueue[0];
                 outqueue.Remove(tmp);
                 out_itemIds.Remove(tmp.item.id);
                 int k = 0;
-                bool b = false;
+                bool found = false;
                 foreach (_SelectedBoost c in items)
                 {
                     if (c.item != null && tmp.item.id.Equals(c.item.id))
                     {
                         i = k;
-                        b = true;
+                        found = true;
                         break;
                     }
                     k++;
                 }
                 // The queued item is no longer in any slot, so it is released without a refund and
                 // the next queued item is tried.
-                if (!b)
+                if (!found)
                 {
                     tmp.img.enabled = false;
                     tmp.isOccupied = false;
@@ -183,7 +182,7 @@ public class SelectBoost : MonoBehaviour
                     tmp.item.SetIsUsed(false);
                     if (outqueue.Count > 0)
                     {
-                        RemoveBoost(neg);
+                        RemoveBoost(-1);
                         return;
                     }
                     else
