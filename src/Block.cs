@@ -311,7 +311,7 @@ public class Block : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses the last walked_gorund.
+    /// Uses lastWalkedGround.
     /// </summary>
     /// <returns></returns>
     public Vector3 PredictNextPosition()
